@@ -237,9 +237,8 @@ namespace PelleRio
         }
 
         /// <summary>
-        /// Sets the pin of the club with this club_id. Returns 0 even when no club or more than one
-        /// club matches, since the update only happens on exactly one match; -1 only on an
-        /// exception.
+        /// Sets the pin of the club with this club_id. Returns 0 on success, -2 unless exactly one
+        /// club matches, -1 on an exception.
         /// </summary>
         public int UpdateClub(string club_id,  string pin)
         {
@@ -248,6 +247,8 @@ namespace PelleRio
                 DataRow[] dr_Club = _ds_club.Tables["club"].Select("club_id='" + EscapeFilterValue(club_id) + "'");
                 if (dr_Club.Length == 1)               
                     dr_Club[0]["pin"] = pin; 
+                else
+                    return -2;
             }
             catch
             {
@@ -339,18 +340,18 @@ namespace PelleRio
         }
 
         /// <summary>
-        /// Looks up the pigeon by number and returns -2 unless exactly one row matches. Only the
-        /// ring, uid and linking time are written; the female argument is not stored.
+        /// Looks up the pigeon by number and returns -2 unless exactly one row matches.
         /// </summary>
         public int UpdatePigeon(string number, bool female, string el_ring, string el_uid, string dateTime)
         {
             try
             {
-                // Each of the three assignments raises RowChanged on its own, so the file is
-                // written three times per update.
+                // Each of the four assignments raises RowChanged on its own, so the file is
+                // written four times per update.
                 DataRow[] pigeonRows = _ds_club.Tables["pigeon"].Select("number='" + EscapeFilterValue(number) + "'");
                 if (pigeonRows.Length == 1)
                 {
+                    pigeonRows[0]["female"] = female;
                     pigeonRows[0]["el_ring"] = el_ring;
                     pigeonRows[0]["el_uid"] = el_uid;
                     pigeonRows[0]["linkingDateTime"] = dateTime;
