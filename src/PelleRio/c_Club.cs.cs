@@ -370,8 +370,10 @@ namespace PelleRio
         {
             try
             {
-                // Only the code column is set; all other columns of the arrival flight stay empty.
+                // Only the name and code columns are set; all other columns of the arrival flight
+                // stay empty.
                 DataRow dr = _ds_club.Tables["arrival_flights"].NewRow();
+                dr["name"] = name;
                 dr["code"] = code;
                 _ds_club.Tables["arrival_flights"].Rows.Add(dr);
                 return System.Convert.ToInt32(dr["id"]);
@@ -480,6 +482,7 @@ namespace PelleRio
                 // NewRow already takes the next auto-increment value, so a duplicate that is not
                 // added still uses up an id and the ids may have gaps.
                 DataRow dr = _ds_club.Tables["arrivals"].NewRow();
+                dr["flight_id"] = CurrentArrivalFlightId;
                 dr["code"] = code;
                 dr["clubnumber"] = clubnumber;
                 dr["fanciername"] = fanciername;
@@ -497,7 +500,7 @@ namespace PelleRio
                 dr["basketing"] = basketing;
                 dr["rc"] = rc;
                 // Pridavame len ak este nie je!!!
-                if (_ds_club.Tables["arrivals"].Select("arrival='" + arrival.ToString() + "' AND pigeonnumber='" + EscapeFilterValue(pigeonnumber) + "' AND code='" + EscapeFilterValue(code) + "' AND basketing='" + basketing.ToString() + "'").Length == 0)
+                if (_ds_club.Tables["arrivals"].Select("arrival='" + arrival.ToString("o") + "' AND pigeonnumber='" + EscapeFilterValue(pigeonnumber) + "' AND code='" + EscapeFilterValue(code) + "' AND basketing='" + basketing.ToString() + "'").Length == 0)
                 {
                     _ds_club.Tables["arrivals"].Rows.Add(dr);
                     return System.Convert.ToInt32(dr["id"]);
@@ -540,7 +543,7 @@ namespace PelleRio
                 dr["rc"] = rc;
                 // Duplicates are detected here only by arrival time and pigeon number, not by
                 // flight, so the same pigeon and time in another flight also returns -2.
-                if (_ds_club.Tables["arrivals"].Select("arrival='" + arrivalDateTime.ToString() + "' AND pigeonnumber='" + EscapeFilterValue(fedBand) + "'").Length == 0)
+                if (_ds_club.Tables["arrivals"].Select("arrival='" + arrivalDateTime.ToString("o") + "' AND pigeonnumber='" + EscapeFilterValue(fedBand) + "'").Length == 0)
                 {
                     _ds_club.Tables["arrivals"].Rows.Add(dr);
                     return System.Convert.ToInt32(dr["id"]);
@@ -936,7 +939,11 @@ namespace PelleRio
             // Let's import the data from the file
             try
             {
+                // The file is read into a copy of this table, so columns left out of a row (null
+                // values) do not shift the later values of ItemArray.
                 DataSet tmp_ds = new DataSet();
+                tmp_ds.Tables.Add(dt.Clone());
+                tmp_ds.EnforceConstraints = false;
                 tmp_ds.ReadXml(_s_filename);
                 foreach (DataRow dr in tmp_ds.Tables["flights"].Rows)
                     dt.Rows.Add(dr.ItemArray);
@@ -973,6 +980,7 @@ namespace PelleRio
             dt.Columns.Add("clubSystemType");
             dt.Columns.Add("clubSystemVendor");
             dt.Columns.Add("clubSystemSwVersion");
+            dt.Columns.Add("name");
 
             dt.PrimaryKey = new DataColumn[] { dt.Columns["id"] };
             dt.Columns["id"].ReadOnly = true;
@@ -984,6 +992,8 @@ namespace PelleRio
             try
             {
                 DataSet tmp_ds = new DataSet();
+                tmp_ds.Tables.Add(dt.Clone());
+                tmp_ds.EnforceConstraints = false;
                 tmp_ds.ReadXml(_s_filename);
                 
                 // The table may be missing from files written before arrival flights existed; then
@@ -1016,13 +1026,19 @@ namespace PelleRio
             dt.Columns.Add("position_cat2");
             dt.Columns.Add("position_cat3");
             dt.Columns.Add("position_cat4");
-            // arrival is a DateTime column; the AddArrival duplicate checks compare it as text in
-            // the filter.
+            // arrival is a DateTime column; the AddArrival duplicate checks put it into the filter
+            // as round-trip ("o") text, which keeps the milliseconds.
             dt.Columns.Add("arrival", typeof(DateTime));
             dt.Columns.Add("arrivalTZD");
             dt.Columns.Add("basketing", typeof(int));
             dt.Columns.Add("evaluation", typeof(int));
             dt.Columns.Add("rc");
+            dt.Columns.Add("code");
+            dt.Columns.Add("clubnumber");
+            dt.Columns.Add("fanciername");
+            dt.Columns.Add("fanciernumber");
+            dt.Columns.Add("coordx");
+            dt.Columns.Add("coordy");
 
             dt.PrimaryKey = new DataColumn[] { dt.Columns["id"] };
             dt.Columns["id"].ReadOnly = true;
@@ -1031,6 +1047,8 @@ namespace PelleRio
             try
             {
                 DataSet tmp_ds = new DataSet();
+                tmp_ds.Tables.Add(dt.Clone());
+                tmp_ds.EnforceConstraints = false;
                 tmp_ds.ReadXml(_s_filename);
 
                 // The table may be missing from older files, and this check keeps an empty
@@ -1067,7 +1085,7 @@ namespace PelleRio
                 // The start time for the race header comes from the flights table, matched by the
                 // same name.
                 DataRow[] FlightsRows = _dt_flights.Select("name='" + EscapeFilterValue(RaceName) + "'");
-                if (RaceRows.Length != 0 && FlightsRows[0]["datetime"].ToString() != "")
+                if (FlightsRows.Length != 0 && FlightsRows[0]["datetime"].ToString() != "")
                 {
                     try
                     {
@@ -1076,7 +1094,7 @@ namespace PelleRio
                         c_PXML += "<day>" + Convert.ToDateTime(FlightsRows[0]["datetime"]).Day.ToString() + "</day>\n";
                         c_PXML += "<hour>" + Convert.ToDateTime(FlightsRows[0]["datetime"]).Hour.ToString() + "</hour>\n";
                         c_PXML += "<minute>" + Convert.ToDateTime(FlightsRows[0]["datetime"]).Minute.ToString() + "</minute>\n";
-                        c_PXML += "<second>" + (Convert.ToDateTime(FlightsRows[0]["datetime"]).Second / 10).ToString() + "</second>\n";
+                        c_PXML += "<second>" + Convert.ToDateTime(FlightsRows[0]["datetime"]).Second.ToString() + "</second>\n";
                     }
                     catch { }
                 }
@@ -1132,7 +1150,7 @@ namespace PelleRio
                     c_PXML += "<pigeon>\n";
                     c_PXML += "<Pigeonnumber>" + ArrivalRows[x]["pigeonnumber"].ToString() + "</Pigeonnumber>\n";
                     c_PXML += "<elid>" + ArrivalRows[x]["el_ring"].ToString() + "</elid>\n";
-                    c_PXML += "<Position>" + ArrivalRows[x]["position"].ToString().Replace("\0", "") + "</Position>\n";
+                    c_PXML += "<Position>" + ArrivalRows[x]["position_cat1"].ToString().Replace("\0", "") + "</Position>\n";
                     c_PXML += "<Nomination>" + ArrivalRows[x]["basketing"].ToString() + "</Nomination>\n";
                     c_PXML += "<ClockingYear>" + Convert.ToDateTime(ArrivalRows[x]["arrival"]).Year.ToString() + "</ClockingYear>\n";
                     c_PXML += "<ClockingMonth>" + Convert.ToDateTime(ArrivalRows[x]["arrival"]).Month.ToString() + "</ClockingMonth>\n";

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using PelleRio;
 using Xunit;
 
@@ -94,5 +95,75 @@ public class ClubTests
         Assert.Equal(1, c.AddFlight("Race B", "RB", "48", "17", "Place", "SK"));
         Assert.Equal(-1, c.AddFlight("Race C", "RA"));
         Assert.Equal(2, c.flights.Count);
+    }
+
+    [Fact]
+    public void AddArrivalFlights()
+    {
+        string path;
+        Club c = Open(out path);
+        Assert.Equal(0, c.AddArivalFlight("Race B", "RB"));
+        Assert.Equal(1, c.AddArivalFlight("R7", "RC", "C1", "F1", "One", DateTime.Now, DateTime.Now, DateTime.Now,
+            DateTime.Now, "info", "type", "vendor", "1.0", "SN1", "device", "2.0"));
+        DataRowCollection rows = new Club(path).Dataset.Tables["arrival_flights"].Rows;
+        Assert.Equal(new object[] { "Race B", "RB" }, new[] { rows[0]["name"], rows[0]["code"] });
+        Assert.Equal(new object[] { "R7", "SN1", "BRADEDEX" }, new[] { rows[1]["raceId"], rows[1]["clubSystemName"], rows[1]["clubSystemVendor"] });
+    }
+
+    [Fact]
+    public void AddArrivalsOnceEach()
+    {
+        string path;
+        Club c = Open(out path);
+        int flight = c.AddArivalFlight("Race B", "RB");
+        DateTime at = new DateTime(2024, 5, 1, 12, 30, 45, 470);
+        int id = c.AddArrival("RB", "C1", "One", "F1", "17:00:00,0", "48:00:00,0", "E1", "SK-1", 1, 2, 3, 4, at, 0, 1, "");
+        Assert.Equal(flight, c.Dataset.Tables["arrivals"].Rows.Find(id)["flight_id"]);
+        Assert.Equal(-2, c.AddArrival("RB", "C1", "One", "F1", "17:00:00,0", "48:00:00,0", "E1", "SK-1", 1, 2, 3, 4, at, 0, 1, ""));
+        Assert.True(c.AddArrival("RB", "C1", "One", "F1", "", "", "E1", "SK-1", 1, 2, 3, 4, at.AddMilliseconds(10), 0, 1, "") > id);
+        Assert.True(c.AddArrival(flight, "SK-2", "E2", "S", 2, at, "+01:00", 2, 0, 0, 0, "", 0) > id);
+        Assert.Equal(-2, c.AddArrival(flight, "SK-2", "E2", "S", 2, at, "+01:00", 2, 0, 0, 0, "", 0));
+        Assert.Equal(-1, c.AddArrival(flight + 5, "SK-3", "E3", "S", 2, at, "+01:00", 2, 0, 0, 0, "", 0));
+        Assert.Equal(3, c.Dataset.Tables["arrivals"].Rows.Count);
+    }
+
+    [Fact]
+    public void ExportRaceAsPXML()
+    {
+        string path;
+        Club c = Open(out path);
+        c.AddFlight("Race B", "RB", "48", "17", "Place", "SK");
+        c.Dataset.Tables["flights"].Rows[0]["datetime"] = new DateTime(2024, 5, 1, 8, 15, 45);
+        c.AddArivalFlight("Race B", "RB");
+        DateTime at = new DateTime(2024, 5, 1, 12, 30, 45, 470);
+        c.AddArrival("RB", "C1", "One", "F1", "17:00:00,0\0", "48:00:00,0", "E1", "SK-1", 1, 0, 0, 0, at, 0, 1, "");
+        c.AddArrival("RB", "C1", "One", "F1", "17:00:00,0", "48:00:00,0", "E2", "SK-2", 2, 0, 0, 0, at.AddMinutes(1), 0, 2, "");
+        c.AddArrival("RB", "C1", "Two", "F2", "17:30:00,0", "48:30:00,0", "E3", "SK-3", 3, 0, 0, 0, at.AddHours(1), 0, 1, "");
+        string file = Path.GetTempFileName();
+        c.GeneratePXML("Race B", file);
+
+        XElement race = XElement.Parse(File.ReadAllText(file));
+        Assert.Equal("2024 5 1 8 15 45 Race B", string.Join(" ", new[] { "year", "month", "day", "hour", "minute", "second", "City" }
+            .Select(n => (string)race.Element(n))));
+        XElement[] fanciers = race.Elements("fancier").ToArray();
+        Assert.Equal(new[] { "One", "Two" }, fanciers.Select(f => (string)f.Element("FirstName")));
+        Assert.Equal("17:00:00,0 48:00:00,0 C1", string.Join(" ", new[] { "Longitude", "Latitude", "ClubNumber" }.Select(n => (string)fanciers[0].Element(n))));
+        Assert.Equal(new[] { 2, 1 }, fanciers.Select(f => f.Elements("pigeon").Count()));
+        XElement pigeon = fanciers[0].Element("pigeon");
+        Assert.Equal("SK-1 E1 1 1 2024 5 1 12 30 45 47", string.Join(" ", pigeon.Elements().Select(e => (string)e)));
+    }
+
+    [Fact]
+    public void ExportRaceWithoutFlightHasEmptyDate()
+    {
+        string path;
+        Club c = Open(out path);
+        c.AddArivalFlight("Race X", "RX");
+        c.AddArrival("RX", "C1", "One", "F1", "", "", "E1", "SK-1", 1, 0, 0, 0, DateTime.Now, 0, 1, "");
+        string file = Path.GetTempFileName();
+        c.GeneratePXML("Race X", file);
+        XElement race = XElement.Parse(File.ReadAllText(file));
+        Assert.All(new[] { "year", "month", "day", "hour", "minute", "second" }, n => Assert.Equal("", (string)race.Element(n)));
+        Assert.Single(race.Elements("fancier"));
     }
 }
