@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
 using System.Windows.Forms;
 
@@ -28,6 +29,7 @@ namespace BRADEDEX
 		private List<DataGridViewColumn> _o_columns = new List<DataGridViewColumn>();
 		private int _i_row;
 		private int _i_page;
+		private bool _b_pointtext;
 		// ---------------------------------------------
 		public DataGridViewPrinter (DataGridView grid, PrintDocument document, bool centerOnPage, bool withTitle,
 			string titleText, Font titleFont, Color titleColor, bool withPaging) {
@@ -52,11 +54,14 @@ namespace BRADEDEX
 			PageSettings ps = _o_document.DefaultPageSettings;
 			float left = ps.Margins.Left;
 			float top = ps.Margins.Top;
-			float width = ps.Bounds.Width - ps.Margins.Left - ps.Margins.Right;
-			float bottom = ps.Bounds.Height - ps.Margins.Bottom;
+			// the paper size, not Bounds: Mono's Bounds already leaves out the margins
+			float width = (ps.Landscape ? ps.PaperSize.Height : ps.PaperSize.Width) - ps.Margins.Left - ps.Margins.Right;
+			float bottom = (ps.Landscape ? ps.PaperSize.Width : ps.PaperSize.Height) - ps.Margins.Bottom;
 			Font font = _o_grid.Font;
 			float rowheight = font.GetHeight (g) + 6;
 			_i_page++;
+			// Mono's printer graphics, unlike its preview, draws text in points, not in the page unit
+			_b_pointtext = Type.GetType ("Mono.Runtime") != null && !_o_document.PrintController.IsPreview;
 
 			// column widths from the grid, scaled down when the table is wider than the page
 			float total = 0;
@@ -69,22 +74,23 @@ namespace BRADEDEX
 			if (_b_center)
 				left += (width - total * scale) / 2;
 
-			float y = top;
-			if (_b_title) {
-				using (Brush b = new SolidBrush (_o_titlecolor))
-					g.DrawString (_s_title, _o_titlefont, b, ps.Margins.Left, y);
-				y += _o_titlefont.GetHeight (g) + 10;
-			}
-			if (_b_paging) {
-				string pg = "Page " + _i_page;
-				SizeF size = g.MeasureString (pg, font);
-				g.DrawString (pg, font, Brushes.Black, ps.Margins.Left + (width - size.Width) / 2, bottom - size.Height);
-				bottom -= size.Height + 10;
-			}
-
 			StringFormat sf = new StringFormat (StringFormatFlags.NoWrap);
 			sf.LineAlignment = StringAlignment.Center;
 			sf.Trimming = StringTrimming.EllipsisCharacter;
+
+			float y = top;
+			if (_b_title) {
+				float h = _o_titlefont.GetHeight (g);
+				using (Brush b = new SolidBrush (_o_titlecolor))
+					DrawText (g, _s_title, _o_titlefont, b, new RectangleF (ps.Margins.Left, y, width, h), sf);
+				y += h + 10;
+			}
+			if (_b_paging) {
+				float h = font.GetHeight (g);
+				using (StringFormat center = new StringFormat (sf) { Alignment = StringAlignment.Center })
+					DrawText (g, "Page " + _i_page, font, Brushes.Black, new RectangleF (ps.Margins.Left, bottom - h, width, h), center);
+				bottom -= h + 10;
+			}
 
 			// header
 			float x = left;
@@ -93,7 +99,7 @@ namespace BRADEDEX
 					RectangleF r = new RectangleF (x, y, widths[i], rowheight);
 					g.FillRectangle (Brushes.LightGray, r);
 					g.DrawRectangle (Pens.Black, r.X, r.Y, r.Width, r.Height);
-					g.DrawString (_o_columns[i].HeaderText, hf, Brushes.Black, r, sf);
+					DrawText (g, _o_columns[i].HeaderText, hf, Brushes.Black, RectangleF.Inflate (r, -3, 0), sf);
 					x += widths[i];
 				}
 			}
@@ -113,7 +119,7 @@ namespace BRADEDEX
 				for (int i = 0; i < widths.Length; i++) {
 					RectangleF r = new RectangleF (x, y, widths[i], rowheight);
 					g.DrawRectangle (Pens.Black, r.X, r.Y, r.Width, r.Height);
-					g.DrawString (Convert.ToString (row.Cells[_o_columns[i].Index].FormattedValue), font, Brushes.Black, r, sf);
+					DrawText (g, Convert.ToString (row.Cells[_o_columns[i].Index].FormattedValue), font, Brushes.Black, RectangleF.Inflate (r, -3, 0), sf);
 					x += widths[i];
 				}
 				y += rowheight;
@@ -128,6 +134,19 @@ namespace BRADEDEX
 			_i_row = 0;
 			_i_page = 0;
 			return false;
+		}
+		// ---------------------------------------------
+		/// <summary>
+		/// Draws text at the origin of a moved transform, scaled from points to the page unit (1/100
+		/// inch) where the graphics draws text in points.
+		/// </summary>
+		private void DrawText (Graphics g, string text, Font font, Brush brush, RectangleF r, StringFormat sf) {
+			float k = _b_pointtext ? 0.72f : 1;
+			GraphicsState state = g.Save ();
+			g.TranslateTransform (r.X, r.Y);
+			g.ScaleTransform (k, k);
+			g.DrawString (text, font, brush, new RectangleF (0, 0, r.Width / k, r.Height / k), sf);
+			g.Restore (state);
 		}
 		// ---------------------------------------------
 	}
