@@ -18,10 +18,9 @@ public class Fancier
     [JsonProperty("city")]
     public string City { get; set; }
     /// <summary>
-    /// The JSON key is read exactly as written, so a reply using any other spelling leaves Status
-    /// null.
+    /// The JSON key is fancierStatus; a reply without it leaves Status null.
     /// </summary>
-    [JsonProperty("ancierStatus")]
+    [JsonProperty("fancierStatus")]
     public string Status { get; set; }
     /// <summary>
     /// Starts as a zeroed Location, so a reply without one never leaves a null here.
