@@ -50,6 +50,7 @@ namespace BRADEDEX {
 		}
 		// --------------------------------------------------------------------------------
 		public PXML (string racename) {
+			_s_racename = racename;
 		}
 		// --------------------------------------------------------------------------------
 		public void AddFancier (Fancier f) {
