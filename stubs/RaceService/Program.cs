@@ -13,6 +13,8 @@ using Newtonsoft.Json.Linq;
 
 class RaceService
 {
+    // Dates stay the text that was sent, so replies echo them as they came.
+    static readonly JsonSerializerSettings text = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None };
     static JObject data;
     static readonly Dictionary<string, JToken> sessions = new Dictionary<string, JToken>();
     static readonly Dictionary<string, JObject> links = new Dictionary<string, JObject>();
@@ -20,7 +22,7 @@ class RaceService
 
     static void Main(string[] args)
     {
-        data = JObject.Parse(File.ReadAllText(args[2]));
+        data = JsonConvert.DeserializeObject<JObject>(File.ReadAllText(args[2]), text);
         var listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + args[0] + "/");
         listener.Start();
@@ -37,7 +39,7 @@ class RaceService
                 if (request.Headers["X-API-KEY"] != args[1])
                     reply = Result(new JObject(), status = 401, "wrong API key");
                 else
-                    reply = Handle(request.HttpMethod, request.Url.AbsolutePath, request.QueryString, body == "" ? null : JToken.Parse(body))
+                    reply = Handle(request.HttpMethod, request.Url.AbsolutePath, request.QueryString, JsonConvert.DeserializeObject<JToken>(body, text))
                         ?? Result(new JObject(), status = 404, "no such call");
             }
             catch (Exception ex)
