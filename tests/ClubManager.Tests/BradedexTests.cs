@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using BRADEDEX;
@@ -12,10 +11,7 @@ public class BradedexTests
     [Fact]
     public void TraceLinesAreServedOverTcp()
     {
-        var free = new TcpListener(IPAddress.Loopback, 0);
-        free.Start();
-        int port = ((IPEndPoint)free.LocalEndpoint).Port;
-        free.Stop();
+        int port = RaceServiceFixture.FreePort();
         var listener = new NetworkTraceListener(port, "Welcome");
         Trace.Listeners.Add(listener);
         try

@@ -17,12 +17,18 @@ public class RaceServiceFixture : IDisposable
     public readonly string Url;
     readonly Process service;
 
-    public RaceServiceFixture()
+    internal static int FreePort()
     {
         var free = new TcpListener(IPAddress.Loopback, 0);
         free.Start();
         int port = ((IPEndPoint)free.LocalEndpoint).Port;
         free.Stop();
+        return port;
+    }
+
+    public RaceServiceFixture()
+    {
+        int port = FreePort();
         string dir = AppDomain.CurrentDomain.BaseDirectory;
         service = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} {2} \"{3}\"",
             Path.Combine(dir, "RaceService.exe"), port, Key, Path.Combine(dir, "data.json")))
