@@ -1163,7 +1163,8 @@ namespace PelleRio
                     c_PXML += "</pigeon>\n";
                 }
 
-                c_PXML += "</fancier>\n";
+                if (fanciernumber != "")
+                    c_PXML += "</fancier>\n";
                 c_PXML += "</race>\n";
 
             }

@@ -159,8 +159,10 @@ public class ClubTests
         string path;
         Club c = Open(out path);
         c.AddArivalFlight("Race X", "RX");
-        c.AddArrival("RX", "C1", "One", "F1", "", "", "E1", "SK-1", 1, 0, 0, 0, DateTime.Now, 0, 1, "");
         string file = Path.GetTempFileName();
+        c.GeneratePXML("Race X", file);
+        Assert.Empty(XElement.Parse(File.ReadAllText(file)).Elements("fancier"));
+        c.AddArrival("RX", "C1", "One", "F1", "", "", "E1", "SK-1", 1, 0, 0, 0, DateTime.Now, 0, 1, "");
         c.GeneratePXML("Race X", file);
         XElement race = XElement.Parse(File.ReadAllText(file));
         Assert.All(new[] { "year", "month", "day", "hour", "minute", "second" }, n => Assert.Equal("", (string)race.Element(n)));
