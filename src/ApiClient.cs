@@ -68,8 +68,8 @@ public class ApiClient
             }
 
             var responseTask = _httpClient.SendAsync(request);
-            // Wait throws AggregateException if the task faults; only a TimeoutException inside it
-            // is caught and rethrown below.
+            // Wait throws AggregateException if the task faults; a timeout or a failed request
+            // inside it is logged and rethrown below.
             if (!responseTask.Wait(_timeout))
             {
                 throw new TimeoutException("The request timed out.");
@@ -94,11 +94,17 @@ public class ApiClient
             // An empty or "null" body yields the default of T, not an exception.
             return JsonConvert.DeserializeObject<T>(responseContent);
         }
-        catch (AggregateException aggEx) when (aggEx.InnerException is TimeoutException)
+        catch (AggregateException aggEx) when (aggEx.InnerException is TimeoutException || aggEx.InnerException is System.Threading.Tasks.TaskCanceledException)
         {
             Console.WriteLine("Request timed out.");
             logTxt += "Request timed out!\t";
             throw new TimeoutException("The request timed out.", aggEx.InnerException);
+        }
+        catch (AggregateException aggEx) when (aggEx.InnerException is HttpRequestException)
+        {
+            logTxt += "HTTP Request failed: " + aggEx.InnerException.Message + "\t";
+            Console.WriteLine("HTTP Request failed: " + aggEx.InnerException.Message);
+            throw new HttpRequestException(aggEx.InnerException.Message, aggEx.InnerException);
         }
         catch (HttpRequestException httpEx)
         {

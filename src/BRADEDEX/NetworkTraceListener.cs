@@ -26,7 +26,7 @@ namespace BRADEDEX {
 
 		public NetworkTraceListener(int port, string welcomemessage) {
 			_s_welcome = welcomemessage;
-			_listener = new TcpListener (System.Net.IPAddress.Any, port);
+			_listener = new TcpListener (System.Net.IPAddress.Loopback, port);
 			_listener.Start ();
 			_listener.BeginAcceptTcpClient (_receiveCallback, _listener);
 		}
@@ -34,17 +34,23 @@ namespace BRADEDEX {
 		// --------------------------------------------------------------------------------
 
 		private void _receiveCallback (IAsyncResult ar) {
+			TcpClient client = null;
 			try { 
-				TcpClient client = _listener.EndAcceptTcpClient (ar);
-				client.Client.Send (Encoding.Default.GetBytes (_s_welcome + "\r\n"));
+				client = _listener.EndAcceptTcpClient (ar);
+				client.Client.Send (Encoding.UTF8.GetBytes (_s_welcome + "\r\n"));
+				lock (_clients) {
 				for (int i = 0; i < _messages.Count; i++) {
 					if (client.Client.Connected == false) {
+						client.Close ();
 						_listener.BeginAcceptTcpClient (_receiveCallback, _listener);
 						return; } // disconnected client
-					client.Client.Send (Encoding.Default.GetBytes (_messages[i] + "\r\n"));
+					client.Client.Send (Encoding.UTF8.GetBytes (_messages[i] + "\r\n"));
 				}
 				_clients.Add (client);
+				}
 			} catch {
+				if (client != null)
+					client.Close ();
 			}
 			try { 
 				_listener.BeginAcceptTcpClient (_receiveCallback, _listener);
@@ -79,19 +85,23 @@ namespace BRADEDEX {
 		// --------------------------------------------------------------------------------
 
 		public override void WriteLine (string message) {
+			lock (_clients) {
 			for (int i = 0; i < _clients.Count; i++) {
 				try { 
 					if (_clients[i].Client.Connected == false) {
+						_clients[i].Close ();
 						_clients.RemoveAt (i);
 						i--;
 						continue;
 					} _clients[i].Client.Send (Encoding.UTF8.GetBytes (message + "\r\n"));
 				} catch { 
+					_clients[i].Close ();
 					_clients.RemoveAt (i);
 					i--;
 				}
 			}
 			_messages.Add (message);
+			}
 		}
 
 		// --------------------------------------------------------------------------------

@@ -1,6 +1,8 @@
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading;
 using BRADEDEX;
@@ -16,6 +18,8 @@ public class BradedexTests
         Trace.Listeners.Add(listener);
         try
         {
+            // only this machine may read the trace
+            Assert.Equal(IPAddress.Loopback, IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Single(e => e.Port == port).Address);
             Trace.WriteLine("first line");
             using (var client = new TcpClient("127.0.0.1", port))
             {
